@@ -315,7 +315,7 @@ namespace MelneVex.Web.Controls
                     {
                         string groupDetails = base.SelectedValue;
                         // Index 1 is the group part of the combined value, so "r#c" gives "c".
-                        return groupDetails.Split(new string[] { OptGroupDropDownList.separator }, StringSplitOptions.RemoveEmptyEntries)[1];
+                        return groupDetails.Split(new string[] { OptGroupDropDownList.separator }, StringSplitOptions.None)[1];
                     }
                 }
             }
@@ -337,7 +337,7 @@ namespace MelneVex.Web.Controls
                 else
                 {
                     string groupDetails = base.SelectedValue;
-                    return groupDetails.Split(new string[] { OptGroupDropDownList.separator }, StringSplitOptions.RemoveEmptyEntries)[0];
+                    return groupDetails.Split(new string[] { OptGroupDropDownList.separator }, StringSplitOptions.None)[0];
                 }
             }
             set
@@ -355,7 +355,7 @@ namespace MelneVex.Web.Controls
                     }
                     else
                     {
-                        if (item.Value.Split(new string[] { OptGroupDropDownList.separator }, StringSplitOptions.RemoveEmptyEntries)[0] == value)
+                        if (item.Value.Split(new string[] { OptGroupDropDownList.separator }, StringSplitOptions.None)[0] == value)
                         {
                             item.Selected = true;
                         }
@@ -594,7 +594,7 @@ namespace MelneVex.Web.Controls
                     {
                         string groupDetails = base.SelectedValue;
                         // Index 1 is the group part of the combined value, so "r#c" gives "c".
-                        return groupDetails.Split(new string[] { OptGroupDropDownList.separator }, StringSplitOptions.RemoveEmptyEntries)[1];
+                        return groupDetails.Split(new string[] { OptGroupDropDownList.separator }, StringSplitOptions.None)[1];
                     }
                 }
             }
@@ -616,7 +616,7 @@ namespace MelneVex.Web.Controls
                 else
                 {
                     string groupDetails = base.SelectedValue;
-                    return groupDetails.Split(new string[] { OptGroupDropDownList.separator }, StringSplitOptions.RemoveEmptyEntries)[0];
+                    return groupDetails.Split(new string[] { OptGroupDropDownList.separator }, StringSplitOptions.None)[0];
                 }
             }
             set
@@ -634,7 +634,7 @@ namespace MelneVex.Web.Controls
                     }
                     else
                     {
-                        if (item.Value.Split(new string[] { OptGroupDropDownList.separator }, StringSplitOptions.RemoveEmptyEntries)[0] == value)
+                        if (item.Value.Split(new string[] { OptGroupDropDownList.separator }, StringSplitOptions.None)[0] == value)
                         {
                             item.Selected = true;
                         }
@@ -771,7 +771,7 @@ namespace MelneVex.Web.Controls
                 else
                 {
                     // For "r#c" this gives Value "r" and GroupValue "c".
-                    string[] valueGroup = value.Split(new string[] { OptGroupDropDownList.separator }, StringSplitOptions.RemoveEmptyEntries);
+                    string[] valueGroup = value.Split(new string[] { OptGroupDropDownList.separator }, StringSplitOptions.None);
                     OptListItem item = new OptListItem(text, valueGroup[0]);
                     item.GroupValue = valueGroup[1];
                     return item;
@@ -800,7 +800,7 @@ namespace MelneVex.Web.Controls
                 else
                 {
                     // For "r#c" this gives Value "r" and GroupValue "c".
-                    string[] valueGroup = listItem.Value.Split(new string[] { OptGroupDropDownList.separator }, StringSplitOptions.RemoveEmptyEntries);
+                    string[] valueGroup = listItem.Value.Split(new string[] { OptGroupDropDownList.separator }, StringSplitOptions.None);
                     OptListItem item = new OptListItem(listItem.Text, valueGroup[0]);
                     item.GroupValue = valueGroup[1];
                     return item;
