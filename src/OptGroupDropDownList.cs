@@ -342,8 +342,10 @@ namespace MelneVex.Web.Controls
             }
             set
             {
-                // Items are matched on the part before the separator, and every matching item is
-                // marked selected, including the same value under different groups.
+                // The earlier choice is cleared, then items are matched on the part before the
+                // separator, and every matching item is marked selected, including the same value
+                // under different groups.
+                this.ClearSelection();
                 foreach (ListItem item in this.Items)
                 {
                     if (item.Value.IndexOf(OptGroupDropDownList.separator) == -1)
@@ -621,8 +623,10 @@ namespace MelneVex.Web.Controls
             }
             set
             {
-                // Items are matched on the part before the separator, and every matching item is
-                // marked selected, including the same value under different groups.
+                // The earlier choice is cleared, then items are matched on the part before the
+                // separator, and every matching item is marked selected, including the same value
+                // under different groups.
+                this.ClearSelection();
                 foreach (ListItem item in this.Items)
                 {
                     if (item.Value.IndexOf(OptGroupDropDownList.separator) == -1)
