@@ -196,7 +196,7 @@ namespace MelneVex.Web.Controls
                             writer.WriteEndTag(OptGroupDropDownList.optGroupAttributeKey);
                         }
                         writer.WriteBeginTag(OptGroupDropDownList.optGroupAttributeKey);
-                        writer.WriteAttribute("label", item.Text);
+                        writer.WriteAttribute("label", item.Text, true);
                         writer.Write('>');
                         writer.WriteLine();
                         groupStarted = true;
@@ -489,7 +489,7 @@ namespace MelneVex.Web.Controls
                                 writer.WriteEndTag(optGroupAttributeKey);
                             }
                             writer.WriteBeginTag(optGroupAttributeKey);
-                            writer.WriteAttribute("label", item.Text);
+                            writer.WriteAttribute("label", item.Text, true);
                             writer.Write('>');
                             writer.WriteLine();
                             groupStarted = true;

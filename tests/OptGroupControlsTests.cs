@@ -89,13 +89,16 @@ namespace MelneVex.Web.Controls.Tests
         {
             OptGroupDropDownList list = new OptGroupDropDownList();
             FillColorsAndShapes(list);
+            list.AddGroup("Tom & \"Jerry\"", "tj");
+            list.AddItem("Cat", "cat");
             list.Items.FindByValue("g#c").Selected = true;
 
             string html = Render(list).Replace("\r", "").Replace("\t", "").Replace("\n", "");
 
             Assert.Equal("<select><optgroup label=\"Colors\"><option value=\"r#c\">Red</option>"
                 + "<option selected=\"selected\" value=\"g#c\">Green</option></optgroup>"
-                + "<optgroup label=\"Shapes\"><option value=\"sq#Shapes\">Square</option></optgroup></select>", html);
+                + "<optgroup label=\"Shapes\"><option value=\"sq#Shapes\">Square</option></optgroup>"
+                + "<optgroup label=\"Tom &amp; &quot;Jerry&quot;\"><option value=\"cat#tj\">Cat</option></optgroup></select>", html);
         }
 
         [Fact]
@@ -106,6 +109,7 @@ namespace MelneVex.Web.Controls.Tests
             FillColorsAndShapes(list);
             list.Items.FindByValue("r#c").Selected = true;
             list.Items.FindByValue("sq#Shapes").Selected = true;
+            list.AddGroup("Tom & \"Jerry\"", "tj");
 
             string html = Render(list);
 
@@ -114,6 +118,7 @@ namespace MelneVex.Web.Controls.Tests
             Assert.Contains("<option value=\"g#c\">Green</option>", html);
             Assert.Contains("</optgroup><optgroup label=\"Shapes\">", html);
             Assert.Contains("<option selected=\"selected\" value=\"sq#Shapes\">Square</option>", html);
+            Assert.Contains("<optgroup label=\"Tom &amp; &quot;Jerry&quot;\">", html);
         }
 
         [Fact]
