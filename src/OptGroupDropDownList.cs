@@ -107,12 +107,12 @@ namespace MelneVex.Web.Controls
             object[] states = new object[this.Items.Count + 1];
             object baseState = base.SaveViewState();
             states[0] = baseState;
-            bool noState = false;
+            bool hasItemAttributes = false;
             for (int itemIndex = 0; itemIndex < this.Items.Count; itemIndex++)
             {
                 if (this.Items[itemIndex].Attributes.Count > 0)
                 {
-                    noState = true;
+                    hasItemAttributes = true;
                     // Keys and values are stored flat as key, value pairs, so an item with 2
                     // attributes gives an array of length 4.
                     object[] itemState = new object[this.Items[itemIndex].Attributes.Count * 2];
@@ -127,7 +127,7 @@ namespace MelneVex.Web.Controls
             }
             // The flag is true once any item has attributes; when none do, only the base state is
             // returned, and LoadViewState tells the two shapes apart by checking for object[].
-            if (noState)
+            if (hasItemAttributes)
             {
                 return states;
             }
@@ -400,12 +400,12 @@ namespace MelneVex.Web.Controls
             object[] states = new object[this.Items.Count + 1];
             object baseState = base.SaveViewState();
             states[0] = baseState;
-            bool noState = false;
+            bool hasItemAttributes = false;
             for (int itemIndex = 0; itemIndex < this.Items.Count; itemIndex++)
             {
                 if (this.Items[itemIndex].Attributes.Count > 0)
                 {
-                    noState = true;
+                    hasItemAttributes = true;
                     // Keys and values are stored flat as key, value pairs, so an item with 2
                     // attributes gives an array of length 4.
                     object[] itemState = new object[this.Items[itemIndex].Attributes.Count * 2];
@@ -420,7 +420,7 @@ namespace MelneVex.Web.Controls
             }
             // The flag is true once any item has attributes; when none do, only the base state is
             // returned, and LoadViewState tells the two shapes apart by checking for object[].
-            if (noState)
+            if (hasItemAttributes)
             {
                 return states;
             }
