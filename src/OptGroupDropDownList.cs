@@ -176,7 +176,7 @@ namespace MelneVex.Web.Controls
         {
             if (this.Items.Count > 0)
             {
-                bool multiSelect = false;
+                bool selectedWritten = false;
                 bool groupStarted = false;
 
             for (int i = 0; i < this.Items.Count; i++) 
@@ -208,11 +208,11 @@ namespace MelneVex.Web.Controls
                         {
                             // The first selected option is allowed, and every later one is passed
                             // to VerifyMultiSelect.
-                            if(multiSelect)
+                            if(selectedWritten)
                             {
                                 this.VerifyMultiSelect();
                             }
-                            multiSelect = true;
+                            selectedWritten = true;
                             writer.WriteAttribute("selected", "selected");
                         }
                         writer.WriteAttribute("value", item.Value, true);
@@ -469,7 +469,7 @@ namespace MelneVex.Web.Controls
         {
             if (this.Items.Count > 0)
             {
-                bool multiSelect = false;
+                bool selectedWritten = false;
                 bool groupStarted = false;
 
                 for (int i = 0; i < this.Items.Count; i++)
@@ -501,11 +501,11 @@ namespace MelneVex.Web.Controls
                             {
                                 // The first selected option is allowed, and every later one is
                                 // passed to VerifyMultiSelect.
-                                if (multiSelect)
+                                if (selectedWritten)
                                 {
                                     this.VerifyMultiSelect();
                                 }
-                                multiSelect = true;
+                                selectedWritten = true;
                                 writer.WriteAttribute("selected", "selected");
                             }
                             writer.WriteAttribute("value", item.Value, true);
