@@ -313,9 +313,8 @@ namespace MelneVex.Web.Controls
                     }
                     else
                     {
-                        string groupDetails = base.SelectedValue;
                         // Index 1 is the group part of the combined value, so "r#c" gives "c".
-                        return groupDetails.Split(new string[] { OptGroupDropDownList.separator }, StringSplitOptions.None)[1];
+                        return base.SelectedValue.Split(new string[] { OptGroupDropDownList.separator }, StringSplitOptions.None)[1];
                     }
                 }
             }
@@ -336,8 +335,7 @@ namespace MelneVex.Web.Controls
                 }
                 else
                 {
-                    string groupDetails = base.SelectedValue;
-                    return groupDetails.Split(new string[] { OptGroupDropDownList.separator }, StringSplitOptions.None)[0];
+                    return base.SelectedValue.Split(new string[] { OptGroupDropDownList.separator }, StringSplitOptions.None)[0];
                 }
             }
             set
@@ -594,9 +592,8 @@ namespace MelneVex.Web.Controls
                     }
                     else
                     {
-                        string groupDetails = base.SelectedValue;
                         // Index 1 is the group part of the combined value, so "r#c" gives "c".
-                        return groupDetails.Split(new string[] { OptGroupDropDownList.separator }, StringSplitOptions.None)[1];
+                        return base.SelectedValue.Split(new string[] { OptGroupDropDownList.separator }, StringSplitOptions.None)[1];
                     }
                 }
             }
@@ -617,8 +614,7 @@ namespace MelneVex.Web.Controls
                 }
                 else
                 {
-                    string groupDetails = base.SelectedValue;
-                    return groupDetails.Split(new string[] { OptGroupDropDownList.separator }, StringSplitOptions.None)[0];
+                    return base.SelectedValue.Split(new string[] { OptGroupDropDownList.separator }, StringSplitOptions.None)[0];
                 }
             }
             set
