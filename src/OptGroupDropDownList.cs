@@ -659,7 +659,7 @@ namespace MelneVex.Web.Controls
 
     /// <summary>
     /// Represents a List Item along with the Option Group in it. 
-    /// This class is an abstraction for sake of simplicity to be used along with the OptionGroupDropDownList
+    /// This class is an abstraction for sake of simplicity to be used along with the OptGroupDropDownList
     /// </summary>
     public class OptListItem
     {
@@ -698,7 +698,7 @@ namespace MelneVex.Web.Controls
         }
 
         /// <summary>
-        /// Takes in the text, value and the OptListGroup whic owns this Item
+        /// Takes in the text, value and the ListGroup which owns this Item
         /// </summary>
         /// <param name="text"></param>
         /// <param name="value"></param>
